@@ -465,6 +465,34 @@ public class InventoryController : MonoBehaviour
     }
 
     /// <summary>
+    /// The egg menu's button: hatches a still-locked pony at random (any type once all are
+    /// unlocked), saves it, summons it and brings the UI back.
+    /// </summary>
+    public void HatchPonyEgg()
+    {
+        List<Pony.PonyType> types = new List<Pony.PonyType>();
+        foreach (Pony.PonyType type in System.Enum.GetValues(typeof(Pony.PonyType)))
+        {
+            if (!Serialization.GetPonyUnlocked(type))
+            {
+                types.Add(type);
+            }
+        }
+        if (types.Count == 0)
+        {
+            types.AddRange((Pony.PonyType[])System.Enum.GetValues(typeof(Pony.PonyType)));
+        }
+        Pony.PonyType hatched = types[Random.Range(0, types.Count)];
+        Serialization.SetPonyUnlocked(hatched);
+
+        eggMenu.SetActive(false);
+        screenSpaceCanvas.SetActive(true);
+        worldSpaceCanvas.SetActive(true);
+        playerControls.SetActive(true);
+        SetPonyButton(hatched, true);
+    }
+
+    /// <summary>
     /// Both this class and PonyMenu subscribe to OnVideoWatched, so each handles only its own ids
     /// ("Egg" and "Voxel" here).
     /// </summary>

@@ -830,10 +830,11 @@ public class PluginInterface
 			Debug.Log("AV show video");
 			ShowOptions opts = new ShowOptions();
 			// The callback runs for any ShowResult, including skipped or failed, and reports
-			// m_lastZone, which this class never sets.
+			// m_lastZone, the videoId of the video shown.
 			opts.resultCallback = VideoComplete;
 		    if(Advertisement.IsReady("rewardedVideoZone"))
 			{
+				m_lastZone = videoId;
 				Debug.Log("AV show video started");
 
 				Advertisement.Show("rewardedVideoZone", opts);

@@ -1,0 +1,6 @@
+/// <summary>
+/// The platform's PluginInterface, as made by PluginInterface.Instance.
+/// </summary>
+public class PluginInterfaceAndroid : PluginInterface
+{
+}
