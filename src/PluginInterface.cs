@@ -257,6 +257,10 @@ public class PluginInterface
 			
 			AdvertDataUpdated ();
 			
+			// A feed with no ad elements leaves no list and no images to load.
+			if (m_AdvertList == null)
+				return;
+			
 			if (cachePath == null)
 				cachePath = System.IO.Path.Combine (Application.persistentDataPath, "HouseAds/");
 			for (int i = 0; i < m_AdvertList.Count; i++) {
@@ -563,35 +567,41 @@ public class PluginInterface
             StringReader     stringreader = new StringReader (m_XmlSrc);
 			
 			XmlReader reader = XmlReader.Create(stringreader);
-            while (reader.Read ()) {
-                if (reader.NodeType == XmlNodeType.Element) {
-                    if (reader.Name == "ad") {
-                        AVHouseAd tempAd = GetAdFromCurrentNode (reader);
-						bool onList = false;
-						if(m_AdvertList == null)
-							m_AdvertList = new List<AVHouseAd>();
+			// A body that is not well-formed XML, or an advert attribute that is not a number, ends
+			// the parse there; the adverts read before it stay.
+			try {
+	            while (reader.Read ()) {
+	                if (reader.NodeType == XmlNodeType.Element) {
+	                    if (reader.Name == "ad") {
+	                        AVHouseAd tempAd = GetAdFromCurrentNode (reader);
+							bool onList = false;
+							if(m_AdvertList == null)
+								m_AdvertList = new List<AVHouseAd>();
 						
-						// Adverts are matched by slot id. A new update time replaces the stored
-						// advert, which drops its loaded image, and setting i to Count ends the
-						// loop. An unchanged update time keeps the existing entry and image.
-						// Unknown slot ids are appended, so adverts missing from a newer feed stay
-						// in the list.
-						for(int i = 0; i < m_AdvertList.Count; i++){
-							if(m_AdvertList[i].slotId == tempAd.slotId){
-								onList = true;
-								if( (m_AdvertList[i].updateTime != tempAd.updateTime))
-								{
-									m_AdvertList[i] = tempAd;
-									i = m_AdvertList.Count;
+							// Adverts are matched by slot id. A new update time replaces the stored
+							// advert, which drops its loaded image, and setting i to Count ends the
+							// loop. An unchanged update time keeps the existing entry and image.
+							// Unknown slot ids are appended, so adverts missing from a newer feed stay
+							// in the list.
+							for(int i = 0; i < m_AdvertList.Count; i++){
+								if(m_AdvertList[i].slotId == tempAd.slotId){
+									onList = true;
+									if( (m_AdvertList[i].updateTime != tempAd.updateTime))
+									{
+										m_AdvertList[i] = tempAd;
+										i = m_AdvertList.Count;
+									}
 								}
 							}
-						}
 						
-						if(!onList)
-							m_AdvertList.Add(tempAd);
-                    }
-                }
-            }
+							if(!onList)
+								m_AdvertList.Add(tempAd);
+	                    }
+	                }
+	            }
+			} catch (Exception e) {
+				Debug.LogError ("AVHouseAdManager: Advert XML could not be parsed: " + e.Message);
+			}
 
         }
 		
@@ -602,8 +612,8 @@ public class PluginInterface
 			
 			string attrString = reader.GetAttribute ("updatetime");
 			if (!string.IsNullOrEmpty (attrString)) {
-				// int.Parse and float.Parse throw on malformed attributes, which aborts the whole
-				// parse. The float parses use the device culture.
+				// int.Parse and float.Parse throw on malformed attributes, which ends the parse at
+				// this advert. The float parses use the device culture.
 				tempAd.updateTime = int.Parse (attrString);	
 			}
 			
@@ -705,9 +715,10 @@ public class PluginInterface
 		public void Create ()
 		{
 			SetVideoKey(GetKey("MopubAds/AndroidKey"));
-			// The shown event is routed to VideoComplete, so OnVideoWatched fires when the video
-			// is shown.
-			MoPubManager.onRewardedVideoShownEvent += VideoComplete;
+			// Only the reward event, raised for a video watched to its end, reaches VideoComplete,
+			// so a video closed early grants nothing.
+			MoPubManager.onRewardedVideoShownEvent += VideoShown;
+			MoPubManager.onRewardedVideoReceivedRewardEvent += (adUnitId, label, amount) => VideoComplete (adUnitId);
 			MoPubManager.onRewardedVideoClosedEvent += VideoDismissed;
 		}
 		
@@ -829,8 +840,8 @@ public class PluginInterface
 		 {
 			Debug.Log("AV show video");
 			ShowOptions opts = new ShowOptions();
-			// The callback runs for any ShowResult, including skipped or failed, and reports
-			// m_lastZone, the videoId of the video shown.
+			// The callback runs for any ShowResult, and reports m_lastZone, the videoId of the video
+			// shown, only when it finished.
 			opts.resultCallback = VideoComplete;
 		    if(Advertisement.IsReady("rewardedVideoZone"))
 			{
@@ -854,7 +865,7 @@ public class PluginInterface
 		public void VideoComplete (ShowResult zoneId)
 		{
 			print ("VIDEO WATCHEDDDDDDD");	
-			if (OnVideoWatched != null) {
+			if (zoneId == ShowResult.Finished && OnVideoWatched != null) {
 				print ("VIDEO WATCHEDDDDD 2");
 					OnVideoWatched (m_lastZone);
 			}

@@ -74,13 +74,14 @@ public class PonyChat : MonoBehaviour
 
     private IEnumerator PonyReply(string text)
     {
+        // The pony spoken to replies, even if it is no longer the target a second later.
+        AVPonyController pony = TargetPony;
+
         // The default is a random reply, used when no keyword matches.
         string ponyReply = PonyReplies.RandomReplies[Random.Range(0, PonyReplies.RandomReplies.Length)];
 
         // Matching is on lowercase substrings, and the first branch that matches wins, so order
-        // decides. "hi" also matches inside words like "this" and "this is my friend", and "no"
-        // matches inside "know". Longer phrases placed below a shorter keyword that they contain
-        // never trigger.
+        // decides. "hi" matches only as a word, while "no" also matches inside "know".
         text = text.ToLower();
 
         if (text.Contains("wubba"))
@@ -95,7 +96,7 @@ public class PonyChat : MonoBehaviour
         {
             ponyReply = "Thinks you should be ashamed of yourself";
         }
-        else if (text.Contains("love"))
+        else if (text.Contains("love") && !text.Contains("my lovely horse"))
         {
             ponyReply = "Loves you platonically";
         }
@@ -107,7 +108,7 @@ public class PonyChat : MonoBehaviour
         {
             ponyReply = "It is magic";
         }
-        else if (text.Contains("hello") || text.Contains("hi"))
+        else if (text.Contains("hello") || System.Text.RegularExpressions.Regex.IsMatch(text, @"\bhi\b"))
         {
             ponyReply = "Neighs in greeting";
         }
@@ -199,10 +200,15 @@ public class PonyChat : MonoBehaviour
 
         yield return new WaitForSeconds(1);
 
+        // No pony was targeted when the message was sent, so none replies.
+        if (pony == null)
+        {
+            yield break;
+        }
+
         GameObject chat = Instantiate(PonyChatPanelPrefab, chatHolder, false);
         ChatPanel chatPan = chat.GetComponentInChildren<ChatPanel>();
-        // TargetPony is read after the delay, so it must still be set then.
-        chatPan.Title.text = TargetPony.pony.Name.ToUpper();
+        chatPan.Title.text = pony.pony.Name.ToUpper();
 
         chatPan.Text.text = ponyReply;
         chat.transform.parent = chatHolder;

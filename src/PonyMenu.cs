@@ -12,6 +12,9 @@ public class PonyMenu : MonoBehaviour
     [SerializeField]
     private GameObject dismountButton = null;
 
+    // The pony that the love video was shown for.
+    private AVPonyController lovedPony = null;
+
     // Use this for initialization
     void Start()
     {
@@ -39,25 +42,27 @@ public class PonyMenu : MonoBehaviour
     }
 
     /// <summary>
-    /// Chatting is set first so the pony holds still while the prompt is open, and it is released
-    /// after either answer.
+    /// Chatting is set first so the pony holds still while the prompt is open, and that pony is
+    /// released after either answer.
     /// </summary>
     public void LoveButton()
     {
         //Stop pony to watch ad.
-        if (gameManager.GetTargetPony() != null)
+        AVPonyController target = gameManager.GetTargetPony();
+        if (target != null)
         {
-            gameManager.GetTargetPony().Chatting = true;
+            target.Chatting = true;
             AVMessageBox.Show("Pony Happiness", "Would you like to watch a video for max pony happiness?", AVMsgBoxType.YES_NO, response => {
                 if (response == AVMsgBoxResponse.YES)
                 {
                     FirebaseAnalytics.LogEvent("Video Love");
+                    lovedPony = target;
                     PluginInterface.MopubAdsInstance.ShowVideo("Love");
-                    gameManager.GetTargetPony().Chatting = false;
+                    target.Chatting = false;
                 }
                 else
                 {
-                    gameManager.GetTargetPony().Chatting = false;
+                    target.Chatting = false;
                 }
             });
         }
@@ -66,11 +71,10 @@ public class PonyMenu : MonoBehaviour
     private void VideoWatched(string videoId)
     {
         Debug.Log("VIDEO PONY " + videoId);
-        // Uses the target pony at the time the video finishes, which may not be the one that was
-        // asked about.
+        // Fills the pony that the video was shown for, even if the target has changed since.
         if(videoId == "Love")
         {
-            gameManager.GetTargetPony().pony.Happiness = 1;
+            lovedPony.pony.Happiness = 1;
         }
     }
 }

@@ -1,7 +1,7 @@
 // Stand-ins for the outside SDKs, not the SDKs themselves: Firebase Analytics (logs the event),
 // ControlFreak2 (the host presses a button), MoPub rewarded videos (a requested video is ready two
-// seconds of game time later; showing a ready one raises the shown, then the closed event) and
-// Unity Ads (ready once initialized; a shown video finishes). No ad is served.
+// seconds of game time later; showing a ready one plays it to its end: the shown, the reward, then
+// the closed event) and Unity Ads (ready once initialized; a shown video finishes). No ad is served.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -71,6 +71,7 @@ public static class MoPub
         readyAt.Remove(adUnitId);
         Debug.Log("MoPub: rewarded video shown for " + adUnitId);
         MoPubManager.onRewardedVideoShownEvent?.Invoke(adUnitId);
+        MoPubManager.onRewardedVideoReceivedRewardEvent?.Invoke(adUnitId, "", 0);
         MoPubManager.onRewardedVideoClosedEvent?.Invoke(adUnitId);
     }
 }
@@ -78,7 +79,12 @@ public static class MoPub
 public class MoPubManager
 {
     public static Action<string> onRewardedVideoShownEvent;
+    public static Action<string, string, float> onRewardedVideoReceivedRewardEvent;
     public static Action<string> onRewardedVideoClosedEvent;
 
-    internal static void Clear() { onRewardedVideoShownEvent = onRewardedVideoClosedEvent = null; }
+    internal static void Clear()
+    {
+        onRewardedVideoShownEvent = onRewardedVideoClosedEvent = null;
+        onRewardedVideoReceivedRewardEvent = null;
+    }
 }

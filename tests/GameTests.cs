@@ -200,6 +200,11 @@ public class GameTests : GameTest
         Assert.Equal("Loves you platonically", Text("Canvas/ChatScreen/ScrollView/Messages/1/Text"));
         Assert.Contains(Text("Canvas/ChatScreen/ScrollView/Messages/3/Text"), PonyReplies.PositiveReplies.Concat(PonyReplies.NegativeReplies));
         Assert.Equal(1, TargetPony().pony.Happiness);
+        AVPonyController spokenTo = TargetPony();
+        Run("type bye");
+        spokenTo.transform.position = new Vector3(10, 0, 0);
+        Run("wait 1");
+        Assert.Equal(spokenTo.pony.Name.ToUpper(), Text("Canvas/ChatScreen/ScrollView/Messages/5/Title"));
     }
 
     [Fact]

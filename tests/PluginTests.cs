@@ -31,7 +31,7 @@ public class PluginTests : GameTest
     public void HouseAds_FeedAndImagesFetchedFromTheKeysLinkAndCached()
     {
         string link = PluginInterface.GetKey("HouseAds/AndroidLink");
-        string feed = "<ads><ad slotid=\"Interstitial\" imgurl=\"" + link + "/i.png\" updatetime=\"7\" active=\"1\"/></ads>";
+        string feed = "Service unavailable";
         HttpListener server = new HttpListener();
         server.Prefixes.Add(link + "/");
         server.Start();
@@ -48,6 +48,9 @@ public class PluginTests : GameTest
         try
         {
             Restart();
+            Run("wait 3");
+            feed = "<ads><ad slotid=\"Interstitial\" imgurl=\"" + link + "/i.png\" updatetime=\"7\" active=\"1\"/></ads>";
+            Ads.GetXMLFromServer(true);
             Run("wait 3");
         }
         finally
@@ -122,10 +125,16 @@ public class PluginTests : GameTest
     }
 
     [Fact]
-    public void UnityAds_ReportsTheVideoThatWasWatched()
+    public void VideoManagers_ReportOnlyAVideoWatchedToTheEnd()
     {
         string watched = null;
+        PluginInterface.MopubAdsInstance.OnVideoWatched += videoId => watched = videoId;
+        MoPubManager.onRewardedVideoShownEvent("mopub-rewarded-placeholder");
+        MoPubManager.onRewardedVideoClosedEvent("mopub-rewarded-placeholder");
+        Assert.Null(watched);
         PluginInterface.UnityAdsInstance.OnVideoWatched += videoId => watched = videoId;
+        PluginInterface.UnityAdsInstance.VideoComplete(UnityEngine.Advertisements.ShowResult.Skipped);
+        Assert.Null(watched);
         PluginInterface.UnityAdsInstance.ShowVideo("Bonus");
         Assert.Equal("Bonus", watched);
     }
