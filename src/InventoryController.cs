@@ -523,7 +523,7 @@ public class InventoryController : MonoBehaviour
     /// <summary>
     /// The argument is not used. Every unavailable video gets the same message.
     /// </summary>
-    public void NoVideosAvailable(string meh)
+    public void NoVideosAvailable(string videoId)
     {
          AVMessageBox.Show("Video Ads", "No Videos available, please try again later", AVMsgBoxType.OK, response =>
             {

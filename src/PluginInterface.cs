@@ -284,8 +284,8 @@ public class PluginInterface
 			
 			// The stored time is written by DownloadXML with DateTime.Now.ToString(), so parsing
 			// depends on the device culture staying the same.
-			string greyBox = PlayerPrefs.GetString("TimeOfLastAdvertUpdate");
-			if (greyBox == string.Empty)
+			string timeOfLastAdUpdateText = PlayerPrefs.GetString("TimeOfLastAdvertUpdate");
+			if (timeOfLastAdUpdateText == string.Empty)
 			{
 				return true;
 			}
@@ -295,7 +295,7 @@ public class PluginInterface
 				return true;
 			}
 			
-			DateTime timeOfLastAdUpdate = DateTime.Parse(greyBox);
+			DateTime timeOfLastAdUpdate = DateTime.Parse(timeOfLastAdUpdateText);
 			
 			var differenceBetweenNowAndLastUpdate = DateTime.Now - timeOfLastAdUpdate;
 
@@ -862,10 +862,10 @@ public class PluginInterface
             return Advertisement.IsReady("rewardedVideoZone");
 		}
 		
-		public void VideoComplete (ShowResult zoneId)
+		public void VideoComplete (ShowResult result)
 		{
 			print ("VIDEO WATCHEDDDDDDD");	
-			if (zoneId == ShowResult.Finished && OnVideoWatched != null) {
+			if (result == ShowResult.Finished && OnVideoWatched != null) {
 				print ("VIDEO WATCHEDDDDD 2");
 					OnVideoWatched (m_lastZone);
 			}
