@@ -266,10 +266,7 @@ public class PluginInterface
 			for (int i = 0; i < m_AdvertList.Count; i++) {
 				
 				AVHouseAd ad = m_AdvertList [i];
-				string filePath = string.Empty;
-			
-					filePath = GetImageCachePath (ad);
-				
+				string filePath = GetImageCachePath (ad);
 				
 				// Images are read only from disk here. Adverts without a cached file keep a null
 				// image, and Update downloads them later.
@@ -435,12 +432,10 @@ public class PluginInterface
 			
 			m_IsDownloadingImage = true;
 			
-			string path = string.Empty;
-			
 			if (cachePath == null)
 				cachePath = System.IO.Path.Combine (Application.persistentDataPath, "HouseAds/");
 			
-			path = GetImageCachePath (advert);
+			string path = GetImageCachePath (advert);
 			
 			advert.image = GetLocalImage (path);
 			
